@@ -1,0 +1,125 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace ICSharpCode.TextEditor
+{
+	public partial class TextEditorControl
+	{
+		public TextEditorControl()
+		{
+			Language = Lanuguage.HTML;
+		}
+
+		public Lanuguage Language { get; set; }
+
+		public string SelectedText
+		{
+			get { return ActiveTextAreaControl.TextArea.SelectionManager.SelectedText; }
+		}
+
+		/// <summary>
+		/// Puts before and after around the selection, or inserts them at the caret; the caret ends
+		/// after the inserted text.
+		/// </summary>
+		public void InsertText(string before, string after)
+		{
+			TextArea textArea = ActiveTextAreaControl.TextArea;
+			textArea.ReadFromTextBox();
+			textArea.InsertString(before + textArea.SelectionManager.SelectedText + after);
+		}
+
+		/// <summary>
+		/// Re-indents the text with CodeFormatter (HTML only; other languages stay as they are).
+		/// </summary>
+		public void FormatCode()
+		{
+			Text = new CodeFormatter().Formatter(this);
+		}
+
+		private static Regex SearchRegex(string find, bool wholeWords, bool caseSensitive, bool regex)
+		{
+			string pattern = regex ? find : Regex.Escape(find);
+			if (wholeWords)
+				pattern = @"\b" + pattern + @"\b";
+			return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
+		}
+
+		/// <summary>
+		/// Where the selection is a match it is replaced; then the next match in that direction
+		/// (within the selection, where asked) is selected. No next match calls zeroFound.
+		/// </summary>
+		public void SerachAndReplaceTextNext(string find, bool wholeWords, bool forward, bool caseSensitive, bool regex, bool selectedOnly, EventHandler zeroFound, string replace)
+		{
+			if (string.IsNullOrEmpty(find))
+				return;
+			TextArea textArea = ActiveTextAreaControl.TextArea;
+			textArea.ReadFromTextBox();
+			Regex search = SearchRegex(find, wholeWords, caseSensitive, regex);
+			SelectionManager selection = textArea.SelectionManager;
+			int rangeStart = selectedOnly ? selection.SelectionStart : 0;
+			int rangeEnd = selectedOnly ? selection.SelectionStart + selection.SelectionLength : Text.Length;
+			int caret = forward ? selection.SelectionStart + selection.SelectionLength : selection.SelectionStart;
+			if (selection.HasSomethingSelected)
+			{
+				Match selected = search.Match(Text, selection.SelectionStart, selection.SelectionLength);
+				if (selected.Success && selected.Index == selection.SelectionStart && selected.Length == selection.SelectionLength)
+				{
+					string replacement = regex ? selected.Result(replace) : replace;
+					textArea.InsertString(replacement);
+					rangeEnd += replacement.Length - selected.Length;
+					caret = forward ? selected.Index + replacement.Length : selected.Index;
+				}
+			}
+			Match next = null;
+			foreach (Match m in search.Matches(Text.Substring(0, rangeEnd)))
+			{
+				if (m.Index < rangeStart || m.Length == 0)
+					continue;
+				if (forward ? m.Index >= caret : m.Index + m.Length <= caret)
+				{
+					next = m;
+					if (forward)
+						break;
+				}
+			}
+			if (next == null)
+			{
+				zeroFound?.Invoke(this, EventArgs.Empty);
+				return;
+			}
+			selection.SetSelection(next.Index, next.Length);
+			textArea.WriteToTextBox();
+		}
+
+		/// <summary>
+		/// Replaces every match (within the selection, where asked); none calls zeroFound.
+		/// </summary>
+		public void SerachAndReplaceTextAll(string find, bool wholeWords, bool forward, bool caseSensitive, bool regex, bool selectedOnly, EventHandler zeroFound, string replace)
+		{
+			if (string.IsNullOrEmpty(find))
+				return;
+			TextArea textArea = ActiveTextAreaControl.TextArea;
+			textArea.ReadFromTextBox();
+			Regex search = SearchRegex(find, wholeWords, caseSensitive, regex);
+			SelectionManager selection = textArea.SelectionManager;
+			int start = selectedOnly ? selection.SelectionStart : 0;
+			int length = selectedOnly ? selection.SelectionLength : Text.Length;
+			string range = Text.Substring(start, length);
+			if (!search.IsMatch(range))
+			{
+				zeroFound?.Invoke(this, EventArgs.Empty);
+				return;
+			}
+			string replaced = search.Replace(range, m => regex ? m.Result(replace) : replace);
+			textArea.Document.Replace(start, length, replaced);
+			if (selectedOnly)
+				selection.SetSelection(start, replaced.Length);
+			else
+			{
+				selection.ClearSelection();
+				textArea.Caret.Position = new TextLocation(0, 0);
+			}
+			textArea.WriteToTextBox();
+		}
+	}
+}
