@@ -70,6 +70,7 @@ namespace Ozeki
 			string TagName;
 			string Language;
 			int btnOrder = 0;
+			WebofficeNet.OzFormMain.Instance.PanelLanguages.Controls.Clear();
 
 			foreach (TabPage item in WebofficeNet.OzFormMain.Instance.TC_CodeEditors.TabPages)
 			{
@@ -94,6 +95,7 @@ namespace Ozeki
 							bt.Text = Language;
 							bt.Dock = DockStyle.Right;
 							bt.Click += WebofficeNet.OzFormMain.Instance.BtnLangClick;
+							WebofficeNet.OzFormMain.Instance.PanelLanguages.Controls.Add(bt);
 
 							btnOrder++;
 						}
@@ -287,7 +289,8 @@ namespace Ozeki
 					WebofficeNet.OzFormMain.Instance.treeViewSiteMap.BeforeSelect += WebofficeNet.OzFormMain.Instance.TreeViewSiteMap_BeforeSelect;
 				}
 			}
-			// Subscribes on every page open.
+			// Subscribes once, whatever the number of pages opened.
+			WebofficeNet.OzFormMain.Instance.TC_CodeEditors.Selecting -= WebofficeNet.OzFormMain.Instance.TC_CodeEditors_Selecting;
 			WebofficeNet.OzFormMain.Instance.TC_CodeEditors.Selecting += WebofficeNet.OzFormMain.Instance.TC_CodeEditors_Selecting;
 		}
 
@@ -410,7 +413,7 @@ namespace Ozeki
 		/// Takes the id after the last dot and opens it through the same path as the Go button.
 		/// Names without a numeric tail are ignored.
 		/// </summary>
-		private static void openNode(String pageName)
+		public static void openNode(String pageName)
 		{
 			int NodeId;
 			if (!int.TryParse(pageName.Split('.').Last(), out NodeId))
@@ -798,6 +801,7 @@ namespace Ozeki
 				if (renamer.ShowDialog() != DialogResult.OK) return;
 				String newName = renamer.NewName;
 				bool success = WebofficeNet.Program.ceo.Transport.RenameAttachmentFile(siteUrl, nodeId, fullName, newName);
+				if (!success) return;
 				// Replaces every occurrence of the old file name in the editor, not only the
 				// selected path.
 				WebofficeNet.OzFormMain.Instance.Editor.Text = WebofficeNet.OzFormMain.Instance.Editor.Text.Replace(fullName, newName);

@@ -366,6 +366,8 @@ namespace WebofficeNet {
 				request.Credentials = CredentialCache.DefaultCredentials;
 				request.ServicePoint.Expect100Continue = false;
 				request.Headers.Add("Ozeki-Plugins", "ozLineNumber");
+				request.CookieContainer = new CookieContainer();
+				request.CookieContainer.Add(cookieCollection);
 				using (Stream requestStream = new MemoryStream()) {
 					byte[] newlineArray = Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
 					String formdataTemplate = "\r\n--" + boundary +

@@ -79,6 +79,7 @@ namespace WebofficeNet
         /// </summary>
         public static void StartOzeki10()
         {
+            ProgramSettingsWeboffice.Init();
             Logger.LogInformation(2, "Startup / applying platform settings");
             OzProgramInitializer_Windows.TakeOver();
             OzImageWrapper_SysDrawing.TakeOver();

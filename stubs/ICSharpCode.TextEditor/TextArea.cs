@@ -114,24 +114,14 @@ namespace ICSharpCode.TextEditor
 		}
 
 		/// <summary>
-		/// Where a selection exists and from is one of its ends, the other end stays the anchor;
-		/// otherwise from becomes the anchor. The caret ends at to.
+		/// Where a selection exists, the caret has moved to to and from is the selection's moving
+		/// end, the anchor stays; otherwise from becomes the anchor. The caret ends at to.
 		/// </summary>
 		public void ExtendSelection(TextLocation from, TextLocation to)
 		{
 			int fromOffset = textArea.Document.PositionToOffset(from);
 			int toOffset = textArea.Document.PositionToOffset(to);
-			if (HasSomethingSelected) {
-				int start = SelectionStart;
-				int end = start + SelectionLength;
-				if (fromOffset == start) {
-					anchor = end;
-				} else if (fromOffset == end) {
-					anchor = start;
-				} else {
-					anchor = fromOffset;
-				}
-			} else {
+			if (!HasSomethingSelected || fromOffset != end || textArea.Caret.offset != toOffset) {
 				anchor = fromOffset;
 			}
 			end = textArea.Caret.offset = toOffset;

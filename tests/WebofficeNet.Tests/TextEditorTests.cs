@@ -77,7 +77,7 @@ namespace WebofficeNet.Tests
         public void SelectAllEscapeBraceAndDeleteToLineEnd()
         {
             editor.Text = "if (a(b)) x;\nnext";
-            Press(Keys.Control | Keys.A);
+            Press(Keys.Shift | Keys.Right, Keys.Control | Keys.A);
             Assert.Equal(editor.Text, editor.SelectedText);
             Press(Keys.Escape);
             Assert.False(Area.SelectionManager.HasSomethingSelected);

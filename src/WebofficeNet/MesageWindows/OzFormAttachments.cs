@@ -271,7 +271,7 @@ namespace WebofficeNet.MesageWindows
         {
             string errorMessage;
             string data = WebofficeNet.OzWebofficeTransport.PostMessage(urlPath, out errorMessage, "");
-            if (errorMessage == string.Empty)
+            if (string.IsNullOrEmpty(errorMessage))
             {
                 string filename = CreateTempFile(CurrentRowText, data);
                 System.Diagnostics.Process.Start(filename);
@@ -333,7 +333,7 @@ namespace WebofficeNet.MesageWindows
         {
             string errorMessage;
             string data = WebofficeNet.OzWebofficeTransport.PostMessage(url, out errorMessage, "");
-            if (errorMessage == "")
+            if (string.IsNullOrEmpty(errorMessage))
             {
                 byte[] dataTorecord = OzFormMain.Encoding.GetBytes(data);
                 fileStream.Write(dataTorecord, 0, dataTorecord.Length);
@@ -389,6 +389,9 @@ namespace WebofficeNet.MesageWindows
 
                 }
                 newfile = true;
+                uploadFiles = new[] { this.newFilePath }.GetEnumerator();
+                uploadFiles.MoveNext();
+                Program.ceo.Transport.ComplitedUploadFileThread += new EventHandler<AttachmentsInfo>(Transport_CompletedUploadFileThread);
                 Program.ceo.Transport.UploadFileThread(this.newFilePath);
                 pleaseWait = new FormPleaseWait();
                 pleaseWait.ShowDialog();
