@@ -18,6 +18,7 @@ namespace WebofficeNet
             Text = "Debug";
             Size = new Size(700, 500);
             log.Multiline = true;
+            log.MaxLength = int.MaxValue;
             log.ReadOnly = true;
             log.ScrollBars = ScrollBars.Both;
             log.Dock = DockStyle.Fill;

@@ -54,8 +54,11 @@ namespace WebofficeServer
 		public string Charset = "utf-8";
 		readonly object state = new object();
 
+		public readonly int Port;
+
 		public SiteServer(int port, IDictionary<string, string> users)
 		{
+			Port = port;
 			this.users = new Dictionary<string, string>(users);
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			AddPage(1, 0, "Home", "<html><body>{content_en}</body></html>", "<h1>Welcome</h1>", "<h1>Üdvözöljük</h1>");
@@ -136,6 +139,12 @@ namespace WebofficeServer
 		{
 			Encoding encoding = Encoding.GetEncoding(Charset);
 			string path = request.Url.AbsolutePath;
+			string sessionId = request.Cookies[Cookie]?.Value;
+			string user = sessionId != null && sessions.ContainsKey(sessionId) ? sessions[sessionId] : null;
+			// The session cookie goes with every reply (errors too): the editor keeps only the
+			// cookies of the last reply.
+			if (user != null)
+				response.Headers.Add("Set-Cookie", Cookie + "=" + sessionId + "; Path=/");
 			int attachments = path.IndexOf("/attachments/");
 			if (attachments >= 0) {
 				string[] parts = path.Substring(attachments + 13).Split('/');
@@ -145,9 +154,9 @@ namespace WebofficeServer
 				response.ContentType = "application/octet-stream";
 				return data;
 			}
-			if (!path.EndsWith("index.php"))
+			if (path != "/index.php")
 				throw new ArgumentException("unknown path " + path);
-			string site = request.Url.GetLeftPart(UriPartial.Authority) + path.Substring(0, path.Length - "index.php".Length);
+			string site = request.Url.GetLeftPart(UriPartial.Authority) + "/";
 
 			NameValueCollection query = HttpUtility.ParseQueryString(request.Url.Query, encoding);
 			List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
@@ -162,8 +171,6 @@ namespace WebofficeServer
 				query.Add(HttpUtility.ParseQueryString(encoding.GetString(body), encoding));
 
 			string mode = query["ow_view_mode"];
-			string sessionId = request.Cookies[Cookie]?.Value;
-			string user = sessionId != null && sessions.ContainsKey(sessionId) ? sessions[sessionId] : null;
 			StringBuilder sb = new StringBuilder();
 			if (mode == "editor_login") {
 				sb.Append(Version).Append('\n');
@@ -173,15 +180,14 @@ namespace WebofficeServer
 				if (ok) {
 					sessionId = Guid.NewGuid().ToString("N");
 					sessions[sessionId] = user = name;
+					response.Headers.Set("Set-Cookie", Cookie + "=" + sessionId + "; Path=/");
 				}
 				sb.Append(ok ? "OK" : "DENIED").Append('\n').Append(Charset).Append('\n');
 			} else if (user == null) {
 				return encoding.GetBytes(Denied);
-			} else {
-				EditorRequest(mode, query, files, user, sessionId, site, response, sb);
 			}
-			if (user != null)
-				response.Headers.Add("Set-Cookie", Cookie + "=" + sessionId + "; Path=/");
+			if (mode != "editor_login" && mode != "editor_auth")
+				EditorRequest(mode, query, files, user, sessionId, site, response, sb);
 			sb.Append(Done);
 			return encoding.GetBytes(sb.ToString());
 		}
