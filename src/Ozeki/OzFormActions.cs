@@ -306,6 +306,8 @@ namespace Ozeki
 
 				OzLogger.Log(BootLoader.LogSource, LogLevel.INFO, "Loading history from: " + HistoryFilePath);
 
+				// A site without a history file starts with an empty list, not the last site's.
+				WebofficeNet.OzFormMain.Instance.listBoxHistory.Items.Clear();
 				if (!File.Exists(HistoryFilePath))
 					return;
 				String HistoryContent = OzFileManager.ReadFile(HistoryFilePath, null);

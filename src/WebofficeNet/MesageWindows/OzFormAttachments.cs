@@ -280,6 +280,8 @@ namespace WebofficeNet.MesageWindows
         private string CreateTempFile(string fileName, string fileData)
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Templates);
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
             string fname = Path.Combine(folder, Path.GetFileName(fileName));
             string root = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
