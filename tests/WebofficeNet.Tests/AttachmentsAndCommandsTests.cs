@@ -71,7 +71,6 @@ namespace WebofficeNet.Tests
                 Assert.False(Application.OpenForms.OfType<FormPleaseWait>().Any());
                 Assert.Equal("", App.Server.Pages[1].Attachments["new.txt"].Length == 0 ? "" : "not empty");
 
-                grid.CurrentCell = grid.Rows[0].Cells[0];
                 Assert.Equal("new.txt", App.Field(window, "CurrentRowText"));
                 App.Answer<RenameDialog>(d => { d.textBox1.Text = "renamed.css"; d.DialogResult = DialogResult.OK; });
                 App.Call(typeof(OzFormAttachments), window, "ContextItem_Click", null, EventArgs.Empty);

@@ -154,6 +154,9 @@ namespace WebofficeNet.MesageWindows
                     else
                         Dgv_AttachmentFiles.Rows.Add(filename, imageList1.Images[3], imageList1.Images[1]);
                 }
+                // Mono raises no SelectionChanged for the row that the refill selects.
+                if (Dgv_AttachmentFiles.Rows.Count > 0)
+                    Dgv_AttachmentFiles_SelectionChanged(this, EventArgs.Empty);
             }
         }
         private void TSB_Delet_Click(object sender, EventArgs e)
