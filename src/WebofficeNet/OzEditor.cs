@@ -68,29 +68,36 @@ namespace WebofficeNet
             return true;
         }
 
-        private void ReloadTree()
+        /// <summary>
+        /// Reloads the tree and expands the ancestors of the moved page, so that it shows.
+        /// </summary>
+        private void ReloadTree(int movedId)
         {
             OzSitemap sitemap;
-            if (Program.ceo.Transport.GetSitemap(SiteURL, out sitemap))
-                OzFormActions.FillTreeview(sitemap);
+            if (!Program.ceo.Transport.GetSitemap(SiteURL, out sitemap))
+                return;
+            OzFormActions.FillTreeview(sitemap);
+            foreach (TreeNode root in Program.ceo.FormMain.treeViewSiteMap.Nodes)
+                for (TreeNode node = Program.ceo.FormMain.FindNode(root, movedId.ToString())?.Parent; node != null; node = node.Parent)
+                    node.Expand();
         }
 
         public void NodeMoveUp(int id)
         {
             if (Program.ceo.Transport.MoveUpNode(SiteURL, id))
-                ReloadTree();
+                ReloadTree(id);
         }
 
         public void NodeMoveDown(int id)
         {
             if (Program.ceo.Transport.MoveDownNode(SiteURL, id))
-                ReloadTree();
+                ReloadTree(id);
         }
 
         public void NodeMove(int parent, int child)
         {
             if (Program.ceo.Transport.MoveNode(SiteURL, parent, child))
-                ReloadTree();
+                ReloadTree(child);
         }
     }
 }

@@ -146,6 +146,7 @@ namespace ICSharpCode.TextEditor
 			AcceptsTab = true;
 			AcceptsReturn = true;
 			WordWrap = false;
+			HideSelection = false;
 			ScrollBars = ScrollBars.Both;
 			Caret = new Caret(this);
 			SelectionManager = new SelectionManager(this);

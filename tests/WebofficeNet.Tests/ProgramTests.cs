@@ -166,6 +166,7 @@ namespace WebofficeNet.Tests
                 App.Ceo.EventDispatcher.onVisibleTreeViewContextMenu(App.Node(2), new System.Drawing.Point(5, 5));
                 F.TreeViewContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == "Move down").PerformClick();
                 Assert.Equal(new[] { "Products.3", "About.2" }, F.treeViewSiteMap.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.True(F.treeViewSiteMap.Nodes[0].IsExpanded);
                 App.Ceo.EventDispatcher.onVisibleTreeViewContextMenu(App.Node(2), new System.Drawing.Point(5, 5));
                 F.TreeViewContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == "Move up").PerformClick();
                 Assert.Equal(new[] { "About.2", "Products.3" }, F.treeViewSiteMap.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
