@@ -65,6 +65,13 @@ namespace WebofficeNet.Tests
                 App.WaitFor(() => grid.Rows.Count == 1);
                 Assert.Equal(App.Site + "attachments/2/", ((Label)App.Field(window, "Lb_BaseUrl")).Text);
 
+                AnswerFileDialog(Temp("one.js", "1"), Temp("two.js", "2"));
+                Click(window, "TSB_Upload");
+                App.WaitFor(() => grid.Rows.Count == 3 && !Application.OpenForms.OfType<FormPleaseWait>().Any());
+                Assert.Equal(new[] { "one.js", "readme.txt", "two.js" }, App.Server.Pages[1].Attachments.Keys.OrderBy(k => k));
+                App.Server.Pages[1].Attachments.Remove("one.js");
+                App.Server.Pages[1].Attachments.Remove("two.js");
+
                 App.Answer<FormNewFile>(d => { d.textBox1.Text = "new.txt"; d.DialogResult = DialogResult.OK; });
                 Click(window, "Tsb_Newfile");
                 App.WaitFor(() => grid.Rows.Count == 2);
