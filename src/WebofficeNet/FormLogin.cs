@@ -22,11 +22,8 @@ namespace WebofficeNet
             Controls.Add(new Label { Text = "Password:", Location = new Point(10, 44), AutoSize = true });
             TextBoxUser.SetBounds(100, 10, 210, 24);
             TextBoxPassword.SetBounds(100, 42, 210, 24);
-            Button ok = new Button { Text = "Login", DialogResult = DialogResult.OK, Location = new Point(150, 82) };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(235, 82) };
-            Controls.AddRange(new Control[] { TextBoxUser, TextBoxPassword, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            Controls.AddRange(new Control[] { TextBoxUser, TextBoxPassword });
+            MessageWindows.FormNewFile.AddButtons(this, "Login", 82);
         }
 
         public string UserName

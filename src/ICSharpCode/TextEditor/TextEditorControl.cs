@@ -36,8 +36,18 @@ namespace ICSharpCode.TextEditor
 			Text = new CodeFormatter().Formatter(this);
 		}
 
-		private static Regex SearchRegex(string find, bool wholeWords, bool caseSensitive, bool regex)
+		/// <summary>
+		/// The search pattern (null for an empty text), and the range that is searched: the
+		/// selection where asked, else the whole text.
+		/// </summary>
+		private Regex BeginSearch(string find, bool wholeWords, bool caseSensitive, bool regex, bool selectedOnly, out int start, out int end)
 		{
+			TextArea textArea = ActiveTextAreaControl.TextArea;
+			textArea.ReadFromTextBox();
+			start = selectedOnly ? textArea.SelectionManager.SelectionStart : 0;
+			end = selectedOnly ? start + textArea.SelectionManager.SelectionLength : Text.Length;
+			if (string.IsNullOrEmpty(find))
+				return null;
 			string pattern = regex ? find : Regex.Escape(find);
 			if (wholeWords)
 				pattern = @"\b" + pattern + @"\b";
@@ -50,14 +60,12 @@ namespace ICSharpCode.TextEditor
 		/// </summary>
 		public void SerachAndReplaceTextNext(string find, bool wholeWords, bool forward, bool caseSensitive, bool regex, bool selectedOnly, EventHandler zeroFound, string replace)
 		{
-			if (string.IsNullOrEmpty(find))
+			int rangeStart, rangeEnd;
+			Regex search = BeginSearch(find, wholeWords, caseSensitive, regex, selectedOnly, out rangeStart, out rangeEnd);
+			if (search == null)
 				return;
 			TextArea textArea = ActiveTextAreaControl.TextArea;
-			textArea.ReadFromTextBox();
-			Regex search = SearchRegex(find, wholeWords, caseSensitive, regex);
 			SelectionManager selection = textArea.SelectionManager;
-			int rangeStart = selectedOnly ? selection.SelectionStart : 0;
-			int rangeEnd = selectedOnly ? selection.SelectionStart + selection.SelectionLength : Text.Length;
 			int caret = forward ? selection.SelectionStart + selection.SelectionLength : selection.SelectionStart;
 			if (selection.HasSomethingSelected)
 			{
@@ -96,27 +104,24 @@ namespace ICSharpCode.TextEditor
 		/// </summary>
 		public void SerachAndReplaceTextAll(string find, bool wholeWords, bool forward, bool caseSensitive, bool regex, bool selectedOnly, EventHandler zeroFound, string replace)
 		{
-			if (string.IsNullOrEmpty(find))
+			int start, end;
+			Regex search = BeginSearch(find, wholeWords, caseSensitive, regex, selectedOnly, out start, out end);
+			if (search == null)
 				return;
 			TextArea textArea = ActiveTextAreaControl.TextArea;
-			textArea.ReadFromTextBox();
-			Regex search = SearchRegex(find, wholeWords, caseSensitive, regex);
-			SelectionManager selection = textArea.SelectionManager;
-			int start = selectedOnly ? selection.SelectionStart : 0;
-			int length = selectedOnly ? selection.SelectionLength : Text.Length;
-			string range = Text.Substring(start, length);
+			string range = Text.Substring(start, end - start);
 			if (!search.IsMatch(range))
 			{
 				zeroFound?.Invoke(this, EventArgs.Empty);
 				return;
 			}
 			string replaced = search.Replace(range, m => regex ? m.Result(replace) : replace);
-			textArea.Document.Replace(start, length, replaced);
+			textArea.Document.Replace(start, range.Length, replaced);
 			if (selectedOnly)
-				selection.SetSelection(start, replaced.Length);
+				textArea.SelectionManager.SetSelection(start, replaced.Length);
 			else
 			{
-				selection.ClearSelection();
+				textArea.SelectionManager.ClearSelection();
 				textArea.Caret.Position = new TextLocation(0, 0);
 			}
 			textArea.WriteToTextBox();

@@ -40,11 +40,20 @@ namespace WebofficeNet.MessageWindows
             Controls.Add(new Label { Text = label, Location = new Point(10, 12), AutoSize = true });
             textBox1.Text = text;
             textBox1.SetBounds(100, 10, 210, 24);
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(150, 50) };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(235, 50) };
-            Controls.AddRange(new Control[] { textBox1, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            Controls.Add(textBox1);
+            AddButtons(this, "OK", 50);
+        }
+
+        /// <summary>
+        /// The OK (accept) and Cancel buttons of a small dialog, at the right, y from the top.
+        /// </summary>
+        public static void AddButtons(Form form, string okText, int y)
+        {
+            Button ok = new Button { Text = okText, DialogResult = DialogResult.OK, Location = new Point(form.ClientSize.Width - 170, y) };
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(form.ClientSize.Width - 85, y) };
+            form.Controls.AddRange(new Control[] { ok, cancel });
+            form.AcceptButton = ok;
+            form.CancelButton = cancel;
         }
     }
 }

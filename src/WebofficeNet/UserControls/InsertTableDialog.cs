@@ -23,11 +23,8 @@ namespace WebofficeNet.UserControls
             Controls.Add(new Label { Text = "Columns:", Location = new Point(10, 44), AutoSize = true });
             Rows.Location = new Point(100, 10);
             Columns.Location = new Point(100, 42);
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(80, 82) };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(165, 82) };
-            Controls.AddRange(new Control[] { Rows, Columns, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            Controls.AddRange(new Control[] { Rows, Columns });
+            WebofficeNet.MessageWindows.FormNewFile.AddButtons(this, "OK", 82);
         }
 
         public int actX
