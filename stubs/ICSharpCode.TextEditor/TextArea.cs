@@ -148,6 +148,8 @@ namespace ICSharpCode.TextEditor
 			WordWrap = false;
 			HideSelection = false;
 			ScrollBars = ScrollBars.Both;
+			// An empty menu keeps Mono's own TextBox menu away; the program shows its own on MouseUp.
+			ContextMenu = new ContextMenu();
 			Caret = new Caret(this);
 			SelectionManager = new SelectionManager(this);
 			Document = new TextDocument(this);
@@ -251,6 +253,7 @@ namespace ICSharpCode.TextEditor
 			}
 			SelectionManager.anchor = SelectionLength > 0 ? (int?)SelectionStart : null;
 			SelectionManager.end = Caret.offset = SelectionStart + SelectionLength;
+			SetDesiredColumn();
 		}
 
 		internal void WriteToTextBox()

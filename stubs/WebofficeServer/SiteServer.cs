@@ -151,7 +151,9 @@ namespace WebofficeServer
 				byte[] data;
 				if (parts.Length != 2 || !FindPage(parts[0]).Attachments.TryGetValue(HttpUtility.UrlDecode(parts[1]), out data))
 					throw new ArgumentException("unknown file " + path);
-				response.ContentType = "application/octet-stream";
+				string extension = Path.GetExtension(parts[1]).ToLowerInvariant();
+				bool text = new[] { ".txt", ".css", ".js", ".htm", ".html", ".xml", ".php" }.Contains(extension);
+				response.ContentType = text ? "text/plain; charset=" + Charset : "application/octet-stream";
 				return data;
 			}
 			if (path != "/index.php")

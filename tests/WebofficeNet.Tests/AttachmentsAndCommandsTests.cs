@@ -69,43 +69,48 @@ namespace WebofficeNet.Tests
                 Click(window, "TSB_Upload");
                 App.WaitFor(() => grid.Rows.Count == 3 && !Application.OpenForms.OfType<FormPleaseWait>().Any());
                 Assert.Equal(new[] { "one.js", "readme.txt", "two.js" }, App.Server.Pages[1].Attachments.Keys.OrderBy(k => k));
-                App.Server.Pages[1].Attachments.Remove("one.js");
-                App.Server.Pages[1].Attachments.Remove("two.js");
 
                 App.Answer<FormNewFile>(d => { d.textBox1.Text = "new.txt"; d.DialogResult = DialogResult.OK; });
                 Click(window, "Tsb_Newfile");
-                App.WaitFor(() => grid.Rows.Count == 2);
+                App.WaitFor(() => grid.Rows.Count == 4);
                 Assert.False(Application.OpenForms.OfType<FormPleaseWait>().Any());
                 Assert.Equal("", App.Server.Pages[1].Attachments["new.txt"].Length == 0 ? "" : "not empty");
 
                 Assert.Equal("new.txt", App.Field(window, "CurrentRowText"));
                 App.Answer<RenameDialog>(d => { d.textBox1.Text = "renamed.css"; d.DialogResult = DialogResult.OK; });
                 App.Call(typeof(OzFormAttachments), window, "ContextItem_Click", null, EventArgs.Empty);
-                App.WaitFor(() => grid.Rows.Count == 2 && (string)grid.Rows[0].Cells[0].Value == "readme.txt");
+                App.WaitFor(() => grid.Rows.Count == 4 && (string)grid.Rows[2].Cells[0].Value == "renamed.css");
 
-                grid.CurrentCell = grid.Rows[1].Cells[0];
-                App.Call(typeof(OzFormAttachments), window, "Dgv_AttachmentFiles_CellDoubleClick", grid, new DataGridViewCellEventArgs(0, 1));
+                grid.CurrentCell = grid.Rows[2].Cells[0];
+                App.Call(typeof(OzFormAttachments), window, "Dgv_AttachmentFiles_CellDoubleClick", grid, new DataGridViewCellEventArgs(0, 2));
                 Assert.Equal("<a href=\"attachments/2/renamed.css\" target=\"_blank\">renamed.css</a><p>About us</p>", F.Editor.Text);
 
-                grid.CurrentCell = grid.Rows[0].Cells[1];
-                App.Call(typeof(OzFormAttachments), window, "Dgv_AttachmentFiles_CellMouseClick", grid, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+                App.Server.Pages[1].Attachments["readme.txt"] = System.Text.Encoding.UTF8.GetBytes("Üdvözöljük a honlapon!");
+                grid.CurrentCell = grid.Rows[1].Cells[1];
+                App.Call(typeof(OzFormAttachments), window, "Dgv_AttachmentFiles_CellMouseClick", grid, new DataGridViewCellMouseEventArgs(1, 1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
                 FromChildEditor child = Application.OpenForms.OfType<FromChildEditor>().Single();
-                Assert.Equal("About this site.\n", child.EditorText);
-                ((TextEditorControl)App.Field(child, "editor")).Text = "Edited text.";
+                Assert.Equal("Üdvözöljük a honlapon!", child.EditorText);
+                ((TextEditorControl)App.Field(child, "editor")).Text = "Edited text ő.";
                 child.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
-                Assert.Equal("Edited text.", System.Text.Encoding.UTF8.GetString(App.Server.Pages[1].Attachments["readme.txt"]));
+                Assert.Equal("Edited text ő.", System.Text.Encoding.UTF8.GetString(App.Server.Pages[1].Attachments["readme.txt"]));
 
                 string download = Path.Combine(Path.GetTempPath(), "download.txt");
                 App.Call(typeof(OzFormAttachments), window, "SaveFile", App.Site + "attachments/2/readme.txt", File.Create(download));
-                Assert.Equal("Edited text.", File.ReadAllText(download));
+                Assert.Equal("Edited text ő.", File.ReadAllText(download));
 
-                Click(window, "TSB_Delet");
-                Assert.Single(grid.Rows.Cast<DataGridViewRow>());
-                Assert.False(App.Server.Pages[1].Attachments.ContainsKey("readme.txt"));
-                grid.CurrentCell = null;
-                grid.CurrentCell = grid.Rows[0].Cells[0];
-                Click(window, "TSB_Delet");
-                Assert.Empty(App.Server.Pages[1].Attachments);
+                foreach (string name in new[] { "readme.txt", "renamed.css", "two.js", "one.js" })
+                {
+                    int row = name == "one.js" ? 0 : 1;
+                    Rectangle cell = grid.GetCellDisplayRectangle(0, row, false);
+                    MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0);
+                    App.Call(typeof(DataGridView), grid, "OnMouseDown", click);
+                    App.Call(typeof(DataGridView), grid, "OnMouseUp", click);
+                    Click(window, "TSB_Delet");
+                    Assert.False(App.Server.Pages[1].Attachments.ContainsKey(name));
+                    Assert.DoesNotContain(name, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                }
+                Assert.Empty(grid.Rows.Cast<DataGridViewRow>());
+                Assert.False(((ToolStripItem)App.Field(window, "TSB_Delet")).Enabled);
                 Assert.True(((Label)App.Field(window, "lb_NotAttachments")).Visible);
                 window.Close();
                 Assert.False(window.Visible);
@@ -204,7 +209,8 @@ namespace WebofficeNet.Tests
                 App.Menu("Edit", "Rename attachment...").PerformClick();
                 Assert.Contains("missing.png", F.Editor.Text);
 
-                Select("/attachments/2/readme.txt");
+                string readme = "/attachments/2/readme.txt";
+                F.Editor.ActiveTextAreaControl.TextArea.Select(F.Editor.Text.IndexOf(readme), readme.Length);
                 App.Answer<RenameDialog>(d => { d.textBox1.Text = "info.txt"; d.DialogResult = DialogResult.OK; });
                 App.Menu("Edit", "Rename attachment...").PerformClick();
                 Assert.Equal("<a href=\"/attachments/2/info.txt\">info.txt</a> <img src=\"attachments/2/missing.png\">", F.Editor.Text);
@@ -250,8 +256,11 @@ namespace WebofficeNet.Tests
                 App.Call(closeHotkey.GetType(), closeHotkey, "PreFilterMessage", escape);
                 Assert.True(replace.IsDisposed);
                 App.Menu("Edit", "Replace...").PerformClick();
-                Assert.NotSame(replace, Application.OpenForms.OfType<FormReplace>().Single());
-                Application.OpenForms.OfType<FormReplace>().Single().Close();
+                FormReplace reopened = Application.OpenForms.OfType<FormReplace>().Single();
+                Assert.NotSame(replace, reopened);
+                Assert.Equal(new object[] { "zebra", "cat" }, ((ComboBox)App.Field(reopened, "Cbx_Finds")).Items.Cast<object>());
+                Assert.Equal(new object[] { "dog" }, ((ComboBox)App.Field(reopened, "Cbx_replace")).Items.Cast<object>());
+                reopened.Close();
             });
         }
     }

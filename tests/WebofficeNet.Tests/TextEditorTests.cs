@@ -117,6 +117,25 @@ namespace WebofficeNet.Tests
         }
 
         [Fact]
+        public void TypingAndTheMouseMoveTheCaretAndTheSelection()
+        {
+            On(() =>
+            {
+                editor.Text = "\nif (a[1])";
+                Press(Keys.Control | Keys.Home);
+                Area.SelectedText = "zz";
+                Press(Keys.Shift | Keys.Down);
+                Area.SelectedText = "X";
+                Assert.Equal("zzX (a[1])", editor.Text);
+                Area.Select(3, 4);
+                Assert.Equal(" (a[", editor.SelectedText);
+                Press(Keys.Control | Keys.A);
+                Area.SelectedText = "new";
+                Assert.Equal("", editor.SelectedText);
+            });
+        }
+
+        [Fact]
         public void InsertTextWrapsTheSelectionOrInsertsAtTheCaret()
         {
             On(() =>
@@ -156,6 +175,35 @@ namespace WebofficeNet.Tests
                 editor.SerachAndReplaceTextNext("CAT", false, false, false, false, false, zeroFound, "x");
                 Assert.Equal("dog x dog", editor.Text);
                 Assert.Equal(2, zero);
+            });
+        }
+
+        [Fact]
+        public void ReplaceNextKeepsWordsWholeAndStaysInTheSelectedRange()
+        {
+            On(() =>
+            {
+                int zero = 0;
+                EventHandler zeroFound = (s, e) => zero++;
+                editor.Text = "catalog cat";
+                Area.SelectionManager.SetSelection(0, 3);
+                editor.SerachAndReplaceTextNext("cat", true, true, false, false, false, zeroFound, "dog");
+                editor.SerachAndReplaceTextNext("cat", true, true, false, false, false, zeroFound, "dog");
+                Assert.Equal("catalog dog", editor.Text);
+
+                editor.Text = "cat one cat two cat";
+                Area.SelectionManager.SetSelection(8, 11);
+                for (int i = 0; i < 3; i++)
+                    editor.SerachAndReplaceTextNext("cat", false, true, false, false, true, zeroFound, "dog");
+                Assert.Equal("cat one dog two dog", editor.Text);
+                Assert.Equal(2, zero);
+                Area.SelectionManager.SetSelection(0, 11);
+                editor.SerachAndReplaceTextNext("dog", false, false, false, false, true, zeroFound, "cat");
+                Assert.Equal(8, Area.SelectionManager.SelectionStart);
+                Area.SelectionManager.SetSelection(0, 11);
+                editor.SerachAndReplaceTextNext("cat", false, false, false, false, true, zeroFound, "dog");
+                Assert.Equal("cat one dog two dog", editor.Text);
+                Assert.Equal(0, Area.SelectionManager.SelectionStart);
             });
         }
 
@@ -201,6 +249,7 @@ namespace WebofficeNet.Tests
                 Assert.Null(at);
                 onMouseUp.Invoke(Area, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 6, 0) });
                 Assert.Equal(new Point(5, 6), at);
+                Assert.Empty(Area.ContextMenu.MenuItems);
             });
         }
 
@@ -232,9 +281,9 @@ namespace WebofficeNet.Tests
         {
             On(() =>
             {
-                editor.Text = "<div><p>text</p><ul><li>a</li></ul></div>";
+                editor.Text = "<div class=\"links\"><p><a href=\"/attachments/2/readme.txt\">readme</a></p><ul><li>one</li><li>two</li></ul></div>";
                 editor.FormatCode();
-                Assert.Equal("<div>\n   <p>text</p>\n   <ul>\n      <li>a</li>\n   </ul>\n</div>\n", editor.Text);
+                Assert.Equal("<div class=\"links\">\n   <p><a href=\"/attachments/2/readme.txt\">readme</a>\n   </p>\n   <ul>\n      <li>one</li>\n      <li>two</li>\n   </ul>\n</div>\n", editor.Text);
                 editor.Language = TextEditorControlBase.Lanuguage.CSS;
                 editor.Text = "a{b:c}<div><p>";
                 editor.FormatCode();
@@ -247,9 +296,9 @@ namespace WebofficeNet.Tests
         {
             On(() =>
             {
-                editor.Text = "<div>\n<br>\n<img src=x>\n<!-- c -->\n<input type=text>\n</div>\n<p>";
+                editor.Text = "<div>\n<br>\n<br/>\n<img src=x>\n<!-- c -->\n<input type=text>\n</div>\n<p>";
                 editor.FormatCode();
-                Assert.Equal("<div>\n   <br>\n   <img src=x>\n   <!-- c -->\n   <input type=text>\n</div>\n<p>", editor.Text);
+                Assert.Equal("<div>\n   <br>\n   <br/>\n   <img src=x>\n   <!-- c -->\n   <input type=text>\n</div>\n<p>", editor.Text);
             });
         }
     }

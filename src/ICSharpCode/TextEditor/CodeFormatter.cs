@@ -8,9 +8,9 @@ namespace ICSharpCode.TextEditor
    internal class CodeFormatter
     {
        /// <summary>
-       /// Comments, closing tags and tags containing '/' never count as openings.
+       /// Comments, closing tags and self-closing tags (ending in "/>") never count as openings.
        /// </summary>
-       private Regex openRegex = new Regex("<[^/^!][^<^/]*>", RegexOptions.Compiled);
+       private Regex openRegex = new Regex("<[^/^!][^<>]*(?<!/)>", RegexOptions.Compiled);
        private Regex closeRegex = new Regex("</[^<]*>", RegexOptions.Compiled);
        private Regex tagRegex = new Regex("<[^!][^<^/]+>", RegexOptions.Compiled);
 
@@ -157,11 +157,9 @@ namespace ICSharpCode.TextEditor
                            }
                            if (afterOen && !afterClose)
                            {
-                               if (closeRegex.IsMatch(allTagCollection[i].Value) && (i <= allTagCollection.Count && !closeRegex.IsMatch(allTagCollection[i].Value)))
-                               {
-                                   afterClose = true;
-                                   continue;
-                               }
+                               // A closing tag ends the pair; the newline still goes after it.
+                               if (closeRegex.IsMatch(allTagCollection[i].Value))
+                                   afterOen = false;
                            }
                            // addLength shifts each insert by the newlines already added to this
                            // row. If tags end at 5 and 10, the second newline goes at 11.

@@ -14,7 +14,10 @@ namespace ICSharpCode.TextEditor
 
 		public string SelectedText
 		{
-			get { return ActiveTextAreaControl.TextArea.SelectionManager.SelectedText; }
+			get {
+				ActiveTextAreaControl.TextArea.ReadFromTextBox();
+				return ActiveTextAreaControl.TextArea.SelectionManager.SelectedText;
+			}
 		}
 
 		/// <summary>
@@ -54,9 +57,13 @@ namespace ICSharpCode.TextEditor
 			return new Regex(pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
 		}
 
+		// The range of a "selected text only" search, kept while the selection is the match found in it.
+		int keptRangeStart, keptRangeEnd, keptMatchStart = -1, keptMatchLength;
+
 		/// <summary>
 		/// Where the selection is a match it is replaced; then the next match in that direction
 		/// (within the selection, where asked) is selected. No next match calls zeroFound.
+		/// A new "selected text only" range is first searched from its edge, without replacing.
 		/// </summary>
 		public void SerachAndReplaceTextNext(string find, bool wholeWords, bool forward, bool caseSensitive, bool regex, bool selectedOnly, EventHandler zeroFound, string replace)
 		{
@@ -67,9 +74,17 @@ namespace ICSharpCode.TextEditor
 			TextArea textArea = ActiveTextAreaControl.TextArea;
 			SelectionManager selection = textArea.SelectionManager;
 			int caret = forward ? selection.SelectionStart + selection.SelectionLength : selection.SelectionStart;
-			if (selection.HasSomethingSelected)
+			bool kept = selectedOnly && selection.SelectionStart == keptMatchStart && selection.SelectionLength == keptMatchLength;
+			if (kept)
 			{
-				Match selected = search.Match(Text, selection.SelectionStart, selection.SelectionLength);
+				rangeStart = keptRangeStart;
+				rangeEnd = keptRangeEnd;
+			}
+			else if (selectedOnly)
+				caret = forward ? rangeStart : rangeEnd;
+			if (selection.HasSomethingSelected && (kept || !selectedOnly))
+			{
+				Match selected = search.Match(Text, selection.SelectionStart);
 				if (selected.Success && selected.Index == selection.SelectionStart && selected.Length == selection.SelectionLength)
 				{
 					string replacement = regex ? selected.Result(replace) : replace;
@@ -90,6 +105,7 @@ namespace ICSharpCode.TextEditor
 						break;
 				}
 			}
+			keptMatchStart = -1;
 			if (next == null)
 			{
 				zeroFound?.Invoke(this, EventArgs.Empty);
@@ -97,6 +113,13 @@ namespace ICSharpCode.TextEditor
 			}
 			selection.SetSelection(next.Index, next.Length);
 			textArea.WriteToTextBox();
+			if (selectedOnly)
+			{
+				keptRangeStart = rangeStart;
+				keptRangeEnd = rangeEnd;
+				keptMatchStart = next.Index;
+				keptMatchLength = next.Length;
+			}
 		}
 
 		/// <summary>

@@ -34,6 +34,11 @@ namespace WebofficeNet.MesageWindows
         public FormReplace()
         {
             InitializeComponent();
+            // The history is listed newest first, as Bt_NextReplace_Click adds to it.
+            foreach (string item in items)
+                Cbx_Finds.Items.Insert(0, item);
+            foreach (string item in itemsReplace)
+                Cbx_replace.Items.Insert(0, item);
         }
         /// <summary>
         /// These are static, so the history is shared by every instance of the dialog.

@@ -173,6 +173,8 @@ namespace WebofficeNet.MesageWindows
                 else
                 {
                     Dgv_AttachmentFiles.Rows.RemoveAt(CurrentRowIndex);
+                    // Mono raises SelectionChanged while the removed row is still counted.
+                    Dgv_AttachmentFiles_SelectionChanged(this, EventArgs.Empty);
                 }
             }
             if (Dgv_AttachmentFiles.Rows.Count == 0)
