@@ -120,7 +120,6 @@ namespace ICSharpCode.TextEditor
                    if (MakeSplitRow)
                    {
                        bool afterOen = false;
-                       bool afterClose = false;
                        int addLength = 0;
 
                        // The last tag is never followed by an inserted newline.
@@ -155,12 +154,9 @@ namespace ICSharpCode.TextEditor
                                    }
                                }
                            }
-                           if (afterOen && !afterClose)
-                           {
-                               // A closing tag ends the pair; the newline still goes after it.
-                               if (closeRegex.IsMatch(allTagCollection[i].Value))
-                                   afterOen = false;
-                           }
+                           // A closing tag ends the pair; the newline still goes after it.
+                           if (afterOen && closeRegex.IsMatch(allTagCollection[i].Value))
+                               afterOen = false;
                            // addLength shifts each insert by the newlines already added to this
                            // row. If tags end at 5 and 10, the second newline goes at 11.
                            row = row.Insert(allTagCollection[i].Index + allTagCollection[i].Length + addLength, "\n");
