@@ -438,7 +438,7 @@ namespace Ozeki
 
 		private static string Httpurl(string url)
 		{
-			if (!url.StartsWith("http://"))
+			if (!url.StartsWith("http://") && !url.StartsWith("https://"))
 				url = "http://" + url;
 			return url;
 		}
@@ -820,7 +820,7 @@ namespace Ozeki
 			String tempFolder = Path.GetTempPath();
 			String imageFilePath = Path.Combine(tempFolder, fileName);
 
-			OzImg image = new OzImg(Path.Combine(imageFilePath, fileName));
+			OzImg image = new OzImg(imageFilePath);
 			image.Image = OzImageWrapper_SysDrawing.CreateFromDotNetObj(e.Image);
 
 			UploadAndPasteImage(image);

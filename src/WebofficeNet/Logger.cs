@@ -18,8 +18,7 @@ namespace WebofficeNet
         }
         static public void EnterMethod(string className, string methodename)
         {
-            // CanWrite turns false once the stream is closed, so logging after Close is a silent
-            // no-op.
+            // Close drops the writer, so logging after Close is a silent no-op.
             if ((fileStream == null) || !fileStream.BaseStream.CanWrite) return;
             fileStream.WriteLine(DateTime.Now.ToString(MySQLFormatExact) + " Enter method, class: " + className + " method: " + methodename);
             fileStream.Flush();
@@ -37,6 +36,7 @@ namespace WebofficeNet
             {
                 if (fileStream == null) return;
                 fileStream.Close();
+                fileStream = null;
             }
             catch (Exception) { }
         }

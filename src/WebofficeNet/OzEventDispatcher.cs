@@ -179,12 +179,11 @@ namespace WebofficeNet
         }
         public void onFindInGoogleHelp(string param)
         {
-            // The search text is appended without URL encoding.
-            Process.Start("http://www.google.com/search?&q=" + param);
+            Process.Start("http://www.google.com/search?&q=" + Uri.EscapeDataString(param));
         }
         public void onFindInGoogleHelpInFastBrowser(string param)
         {
-            Program.ceo.FormMain.BrowserNavigateSplitt("http://www.google.com/search?&q=" + param);
+            Program.ceo.FormMain.BrowserNavigateSplitt("http://www.google.com/search?&q=" + Uri.EscapeDataString(param));
         }
 
         public void onOpenBrowser(string siteURL)

@@ -75,7 +75,7 @@ namespace WebofficeNet {
 		private static void parseUrl(String url, String body, out String url2, out String body2)
 		{
 			url2 = url;
-			body2 = "";
+			body2 = body;
 			// The query string after the first '?' becomes the POST body only when no body is
 			// given. Example: "x/index.php?a=1" gives url2 "x/index.php" and body2 "a=1".
 			if (body == "")
@@ -159,6 +159,7 @@ namespace WebofficeNet {
 			Program.ceo.FormMain.SetStatusBar(url);
 			String responseStr = "";
 			charset = "";
+			HttpWebResponse response = null;
 			try
 			{
 				String url2;
@@ -170,7 +171,7 @@ namespace WebofficeNet {
 				if (!loadPostData(request, body2, out errorMessage))
 					return errorMessage;
 
-				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+				response = (HttpWebResponse)request.GetResponse();
 				charset = response.CharacterSet;
 
 				// Headers are logged, and some also set the XML flag and the page lock state.
@@ -181,7 +182,7 @@ namespace WebofficeNet {
 				                             response.Headers[i]);
 					if (response.Headers.Keys[i] == "Content-Type")
 					{
-						if (response.Headers.GetValues(i)[0] == "text/xml")
+						if (response.Headers.GetValues(i)[0].StartsWith("text/xml"))
 							OzSiteManager.Instance.isXml = true;
 					}
 					if (response.Headers.Keys[i] == "LockStatus")
@@ -257,6 +258,14 @@ namespace WebofficeNet {
 			catch (Exception exception)
 			{
 				errorMessage = exception.Message;
+				// An error status arrives with its response, which holds the connection too.
+				if (exception is WebException && ((WebException)exception).Response != null)
+					((WebException)exception).Response.Close();
+			}
+			finally
+			{
+				if (response != null)
+					response.Close();
 			}
 			return responseStr;
 		}
@@ -283,7 +292,7 @@ namespace WebofficeNet {
         {
             // Brackets the call with wait start and stop events.
             Program.ceo.EventDispatcher.onWaitStart();
-            String response = PostMessage2(url, out errorMessage, out charset, "");
+            String response = PostMessage2(url, out errorMessage, out charset, body);
             Program.ceo.EventDispatcher.onWaitStop();
             return response;
         }
@@ -425,7 +434,7 @@ namespace WebofficeNet {
 							// As with downloads, success requires the terminator marker at the
 							// end, which is cut from the returned text.
 							if (response.Trim().EndsWith(closeString)) {
-								response = response.Substring(0, response.Length - closeString.Length);
+								response = response.Remove(response.LastIndexOf(closeString));
 								Program.ceo.FormDebug.AddResponse(response);
 								return true;
 							}

@@ -27,6 +27,8 @@ namespace WebofficeNet
                 nodes.Add(Id, new OzSitemapItem(parentId, Id, name));                
             }
             OzSitemapItem item = nodes[Id];
+            if (nodes.ContainsKey(item.Parent))
+                nodes[item.Parent].Children.Remove(item);
             item.Parent = parentId;
             item.Name = name;
             parent.Children.Add(item);

@@ -97,6 +97,9 @@ namespace WebofficeNet.Tests
                 string download = Path.Combine(Path.GetTempPath(), "download.txt");
                 App.Call(typeof(OzFormAttachments), window, "SaveFile", App.Site + "attachments/2/readme.txt", File.Create(download));
                 Assert.Equal("Edited text ő.", File.ReadAllText(download));
+                App.Call(typeof(OzFormAttachments), window, "Dgv_AttachmentFiles_CellMouseClick", grid, new DataGridViewCellMouseEventArgs(1, 1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+                FromChildEditor offline = Application.OpenForms.OfType<FromChildEditor>().Single();
+                ((TextEditorControl)App.Field(offline, "editor")).Text = "Kept offline.";
 
                 foreach (string name in new[] { "readme.txt", "renamed.css", "two.js", "one.js" })
                 {
@@ -114,6 +117,12 @@ namespace WebofficeNet.Tests
                 Assert.True(((Label)App.Field(window, "lb_NotAttachments")).Visible);
                 window.Close();
                 Assert.False(window.Visible);
+
+                App.Server.Stop();
+                offline.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+                string kept = Path.Combine(Path.GetTempPath(), "readme.txt");
+                Assert.Equal("Could not upload readme.txt. The edited text is kept in:\n" + kept, App.Messages.Last());
+                Assert.Equal("Kept offline.", File.ReadAllText(kept));
             });
         }
 
@@ -185,6 +194,7 @@ namespace WebofficeNet.Tests
                 F.Editor.ActiveTextAreaControl.TextArea.ClipboardHandler.Paste(new DataObject(DataFormats.Bitmap, new Bitmap(4, 3)));
                 Assert.Contains("<img src=\"/attachments/2/shot.png\"", F.Editor.Text);
                 Assert.Equal(new Size(4, 3), Image.FromStream(new MemoryStream(App.Server.Pages[1].Attachments["shot.png"])).Size);
+                Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "shot.png")));
 
                 F.Editor.Text = "<div><p>a</p></div>";
                 App.Menu("Edit", "Format code").PerformClick();
@@ -260,7 +270,8 @@ namespace WebofficeNet.Tests
                 Assert.NotSame(replace, reopened);
                 Assert.Equal(new object[] { "zebra", "cat" }, ((ComboBox)App.Field(reopened, "Cbx_Finds")).Items.Cast<object>());
                 Assert.Equal(new object[] { "dog" }, ((ComboBox)App.Field(reopened, "Cbx_replace")).Items.Cast<object>());
-                reopened.Close();
+                Click(reopened, "Bt_End");
+                Assert.True(reopened.IsDisposed);
             });
         }
     }

@@ -22,6 +22,11 @@ namespace WebofficeNet.Tests
                 Assert.Equal("SelmeLia.Net - " + App.Site, F.Text);
                 Assert.NotNull(App.Ceo.EditorID);
                 Assert.Equal(App.Ceo.EditorID, App.Ceo.Config.ReadEditorId());
+
+                Logger.Open(Path.Combine(Path.GetTempPath(), "weboffice-test-log.txt"));
+                Logger.Close();
+                Logger.LogInformation(1, "after the log is closed");
+                Logger.EnterMethod("ProgramTests", "Start");
             });
         }
 
@@ -47,6 +52,8 @@ namespace WebofficeNet.Tests
 
                 App.OpenSite("editor", "secret", "http://127.0.0.1:1/");
                 Assert.Equal("The site http://127.0.0.1:1/ cannot be reached.", App.Messages.Last());
+                App.OpenSite("editor", "secret", "https://127.0.0.1:1/");
+                Assert.Equal("https://127.0.0.1:1/", F.ComboBox_urls.Text);
                 Assert.Equal(App.Site, App.Ceo.Editor.SiteURL);
 
                 string id = App.Ceo.EditorID;

@@ -283,7 +283,10 @@ namespace WebofficeNet.Tests
             {
                 editor.Text = "<div class=\"links\"><p><a href=\"/attachments/2/readme.txt\">readme</a></p><ul><li>one</li><li>two</li></ul></div>";
                 editor.FormatCode();
-                Assert.Equal("<div class=\"links\">\n   <p><a href=\"/attachments/2/readme.txt\">readme</a>\n   </p>\n   <ul>\n      <li>one</li>\n      <li>two</li>\n   </ul>\n</div>\n", editor.Text);
+                Assert.Equal("<div class=\"links\">\n   <p><a href=\"/attachments/2/readme.txt\">readme</a>\n   </p>\n   <ul>\n      <li>one</li>\n      <li>two</li>\n   </ul>\n</div>", editor.Text);
+                editor.Text = "";
+                editor.FormatCode();
+                Assert.Equal("", editor.Text);
                 editor.Language = TextEditorControlBase.Lanuguage.CSS;
                 editor.Text = "a{b:c}<div><p>";
                 editor.FormatCode();

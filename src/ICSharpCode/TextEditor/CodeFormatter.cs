@@ -67,8 +67,9 @@ namespace ICSharpCode.TextEditor
            do
            {
                hasNext = false;
+               // The newline appended after the last row is dropped before the next pass too.
                if (sb.Length != 0)
-                   text = sb.ToString();
+                   text = sb.ToString(0, sb.Length - 1);
                sb = new StringBuilder();
                int offsert = 0;
                int nextPos ;
@@ -80,7 +81,7 @@ namespace ICSharpCode.TextEditor
                    // The search starts one past offsert, so every row after the first keeps its
                    // leading newline in the substring. TrimStart then strips that newline along
                    // with the old indentation.
-                   nextPos = text.IndexOf("\n", offsert + 1);
+                   nextPos = text.IndexOf("\n", Math.Min(offsert + 1, text.Length));
 
                    if (nextPos == -1)
                    {

@@ -85,9 +85,8 @@ namespace WebofficeNet.MesageWindows
 
         private void Bt_End_Click(object sender, EventArgs e)
         {
-            // Hiding does not raise FormClosing, so Escape and F3 stay registered while the form
-            // is hidden. Only Close releases them.
-            this.Hide();
+            // Close, like Escape, raises FormClosing, which releases Escape and F3.
+            this.Close();
         }
 
         private void ZeroFound(object sender, EventArgs e)

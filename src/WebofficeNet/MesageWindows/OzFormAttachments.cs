@@ -284,7 +284,7 @@ namespace WebofficeNet.MesageWindows
         }
         private string CreateTempFile(string fileName, string fileData)
         {
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.Templates);
+            string folder = Path.GetTempPath();
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
             string fname = Path.Combine(folder, Path.GetFileName(fileName));
@@ -333,6 +333,8 @@ namespace WebofficeNet.MesageWindows
                 if (Program.ceo.Transport.UploadFile(fom.SITEURL, fom.CURRENTNODEID, file, out files))
                 {
                 }
+                else
+                    Program.ceo.FormDebug.AddErrorResponseAndMessage("Could not upload " + fom.CURRENTROWTEXT + ". The edited text is kept in:", file);
             }
         }
 
@@ -357,7 +359,7 @@ namespace WebofficeNet.MesageWindows
             }
             else
             {
-                CurrentRowIndex = 0;
+                CurrentRowIndex = -1;
             }
             TSB_Delet.Enabled = (CurrentRowIndex != -1);
             if (CurrentRowIndex != -1)
