@@ -285,8 +285,6 @@ namespace WebofficeNet.MesageWindows
         private string CreateTempFile(string fileName, string fileData)
         {
             string folder = Path.GetTempPath();
-            if (!string.IsNullOrEmpty(folder))
-                Directory.CreateDirectory(folder);
             string fname = Path.Combine(folder, Path.GetFileName(fileName));
             string root = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
