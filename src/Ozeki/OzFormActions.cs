@@ -528,7 +528,7 @@ namespace Ozeki
 					// The +7 skips "delUrl=" (6 letters and '='), so the rest of the URL is taken
 					// as the site URL to delete.
 					string DeleteingUrl = Uri.UnescapeDataString(e.Url.AbsoluteUri.Substring(e.Url.AbsoluteUri.IndexOf("delUrl") + 7));
-					WebofficeNet.Program.ceo.Config.DelLoginhash(DeleteingUrl.ToString().Trim());
+					WebofficeNet.Program.ceo.Config.DelLoginhash(DeleteingUrl.Trim());
 				}
 			}
 		}
@@ -675,7 +675,7 @@ namespace Ozeki
 			catch (Exception) { }
 			if (result == DialogResult.OK)
 			{
-				fileNames = openFileDialog1.FileNames.ToArray();
+				fileNames = openFileDialog1.FileNames;
 				uploadFiles = fileNames.GetEnumerator();
 
 				if (!uploadFiles.MoveNext())
@@ -692,12 +692,10 @@ namespace Ozeki
 
 		private static void startUpload(String path)
 		{
-			String savedFile = path;
-
 			// Subscribed once per file and removed in the handler, so each completion advances the
 			// chain exactly one step.
 			WebofficeNet.Program.ceo.Transport.ComplitedUploadFileThread += new EventHandler<WebofficeNet.AttachmentsInfo>(Transport_CompletedUploadFileThread);
-			WebofficeNet.Program.ceo.Transport.UploadFileThread(savedFile);
+			WebofficeNet.Program.ceo.Transport.UploadFileThread(path);
 		}
 
 		private static void Transport_CompletedUploadFileThread(object sender, WebofficeNet.AttachmentsInfo e)

@@ -204,9 +204,8 @@ namespace WebofficeNet
         /// </summary>
         private void BrowserStart(object o)
         {
-            string s = (string)o;
             Process BrowserProcess = new Process();
-            BrowserProcess.StartInfo.FileName = s;
+            BrowserProcess.StartInfo.FileName = (string)o;
             try
             {
                 BrowserProcess.Start();

@@ -19,7 +19,6 @@ namespace WebofficeNet
 
 
             string result;
-            OzKnownTransportVersion version = OzKnownTransportVersion.UnknownVersion;
             string hash = transport.Getloginhash(username, password);
 
             if (transport.Authenticate(siteUrl, hash, out authenticated, out result))
@@ -27,8 +26,7 @@ namespace WebofficeNet
                 if (authenticated)
                 {
                     Logger.LogInformation(1010, "Server version: 7.0");
-                    version = OzKnownTransportVersion.v5_0;
-                    return version;
+                    return OzKnownTransportVersion.v5_0;
                 }
                 else
                 {
@@ -39,14 +37,13 @@ namespace WebofficeNet
                         if (authenticated)
                         {
                             Logger.LogInformation(1010, "Server version: 5.0");
-                            version = OzKnownTransportVersion.v5_0;
-                            return version;
+                            return OzKnownTransportVersion.v5_0;
                         }
                     }
                 }                
             }
 
-            return version;
+            return OzKnownTransportVersion.UnknownVersion;
         }
     }
 }

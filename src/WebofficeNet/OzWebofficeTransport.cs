@@ -259,8 +259,8 @@ namespace WebofficeNet {
 			{
 				errorMessage = exception.Message;
 				// An error status arrives with its response, which holds the connection too.
-				if (exception is WebException && ((WebException)exception).Response != null)
-					((WebException)exception).Response.Close();
+				if (exception is WebException webException && webException.Response != null)
+					webException.Response.Close();
 			}
 			finally
 			{

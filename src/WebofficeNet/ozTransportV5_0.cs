@@ -24,10 +24,9 @@ namespace WebofficeNet
             StringBuilder sb = new StringBuilder();
             foreach (byte hashByte in byteInput)
             {
-                sb.Append(hashByte.ToString("x2").ToLower());
+                sb.Append(hashByte.ToString("x2"));
             }
-            string output = sb.ToString();
-            return output;
+            return sb.ToString();
         }
 
         public override string Getloginhash(string username, string password)

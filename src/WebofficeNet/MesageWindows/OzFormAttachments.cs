@@ -76,7 +76,7 @@ namespace WebofficeNet.MesageWindows
             catch { }
             if (result == DialogResult.OK)
             {
-                uploadFiles = ofd.FileNames.ToArray().GetEnumerator();
+                uploadFiles = ofd.FileNames.GetEnumerator();
                 uploadFiles.MoveNext();
                 Program.ceo.Transport.ComplitedUploadFileThread += new EventHandler<AttachmentsInfo>(Transport_CompletedUploadFileThread);
                 Program.ceo.Transport.UploadFileThread(uploadFiles.Current.ToString());
