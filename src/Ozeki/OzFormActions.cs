@@ -260,11 +260,11 @@ namespace Ozeki
 			if (!WebofficeNet.Program.ceo.FormDebug.Error)
 			{
 				WebofficeNet.Program.ceo.Editor.currentNodeName = PageName;
-				TreeNode prevHightlited = WebofficeNet.OzFormMain.Instance.FindTreeviewItemByName(WebofficeNet.OzFormMain.Instance.PrevSelectedNodeName);
-				if (prevHightlited != null)
+				TreeNode prevHighlighted = WebofficeNet.OzFormMain.Instance.FindTreeviewItemByName(WebofficeNet.OzFormMain.Instance.PrevSelectedNodeName);
+				if (prevHighlighted != null)
 				{
-					prevHightlited.BackColor = SystemColors.Window;
-					prevHightlited.ForeColor = SystemColors.WindowText;
+					prevHighlighted.BackColor = SystemColors.Window;
+					prevHighlighted.ForeColor = SystemColors.WindowText;
 				}
 				if (WebofficeNet.OzFormMain.Instance._currentTreeNode != null)
 				{
@@ -599,11 +599,11 @@ namespace Ozeki
 				// load URL to combobox
 				if ((WebofficeNet.OzFormMain.Instance.webBrowser1.Document.Body != null) && (WebofficeNet.OzFormMain.Instance.webBrowser1.Document.Body.InnerText != null))
 				{
-					String[] puffers = WebofficeNet.OzFormMain.Instance.webBrowser1.Document.Body.InnerText.Split('\n');
-					foreach (String buffer in puffers)
+					String[] lines = WebofficeNet.OzFormMain.Instance.webBrowser1.Document.Body.InnerText.Split('\n');
+					foreach (String line in lines)
 					{
-						if (buffer.Trim().StartsWith("http://"))
-							WebofficeNet.Program.ceo.FormMain.AddUrlAdress(buffer.Trim());
+						if (line.Trim().StartsWith("http://"))
+							WebofficeNet.Program.ceo.FormMain.AddUrlAdress(line.Trim());
 					}
 				}
 			}
@@ -640,16 +640,16 @@ namespace Ozeki
 				querystring = querystring.Substring(1, querystring.Length - 1);
 			//create a dictionary of query string exmaple  ?agent=B001&desk=D004&interface=SOQOSDP&loginID=B001   
 			Dictionary<string, string> dict = new Dictionary<string, string>();
-			string[] ary2 = querystring.Split('&');
-			foreach (string s2 in ary2)
+			string[] pairs = querystring.Split('&');
+			foreach (string pair in pairs)
 			{
-				string key = s2;
+				string key = pair;
 				string value = "";
-				if (s2.Contains("="))
+				if (pair.Contains("="))
 				{
-					string[] ary3 = s2.Split(new char[] { '=' }, 2);
-					key = ary3[0];
-					value = HttpUtility.UrlDecode(ary3[1], Encoding.UTF8);
+					string[] parts = pair.Split(new char[] { '=' }, 2);
+					key = parts[0];
+					value = HttpUtility.UrlDecode(parts[1], Encoding.UTF8);
 				}
 				if (!dict.ContainsKey(key))
 					dict.Add(key, value);

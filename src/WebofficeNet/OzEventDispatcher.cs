@@ -75,9 +75,9 @@ namespace WebofficeNet
             Program.ceo.Editor.NodeMoveDown(selectedNodeId);
         }
 
-        public void onNodeMove(int parentId, int chilId)
+        public void onNodeMove(int parentId, int childId)
         {
-            Program.ceo.Editor.NodeMove(parentId, chilId);
+            Program.ceo.Editor.NodeMove(parentId, childId);
         }
 
         public void onVisibleTreeViewContextMenu(TreeNode currentNode, Point Position)

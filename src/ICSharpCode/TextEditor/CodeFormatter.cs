@@ -71,25 +71,25 @@ namespace ICSharpCode.TextEditor
                if (sb.Length != 0)
                    text = sb.ToString(0, sb.Length - 1);
                sb = new StringBuilder();
-               int offsert = 0;
+               int offset = 0;
                int nextPos ;
                int splitLength;
                int propertyLevel = 0;
                int splitCount = 0;
                do
                {
-                   // The search starts one past offsert, so every row after the first keeps its
+                   // The search starts one past offset, so every row after the first keeps its
                    // leading newline in the substring. TrimStart then strips that newline along
                    // with the old indentation.
-                   nextPos = text.IndexOf("\n", Math.Min(offsert + 1, text.Length));
+                   nextPos = text.IndexOf("\n", Math.Min(offset + 1, text.Length));
 
                    if (nextPos == -1)
                    {
                        nextPos = text.Length;
                    }
 
-                   splitLength = nextPos - offsert;
-                   string row = text.Substring(offsert, splitLength);
+                   splitLength = nextPos - offset;
+                   string row = text.Substring(offset, splitLength);
                    row = row.TrimStart();
                    MatchCollection closeColl = closeRegex.Matches(row);
                    MatchCollection openColl = openRegex.Matches(row);
@@ -120,13 +120,13 @@ namespace ICSharpCode.TextEditor
 
                    if (MakeSplitRow)
                    {
-                       bool afterOen = false;
+                       bool afterOpen = false;
                        int addLength = 0;
 
                        // The last tag is never followed by an inserted newline.
                        for (int i = 0; i < allTagCollection.Count - 1; i++)
                        {
-                           if (!afterOen)
+                           if (!afterOpen)
                            {
                                if (openRegex.IsMatch(allTagCollection[i].Value) && (i <= allTagCollection.Count && !openRegex.IsMatch(allTagCollection[i + 1].Value)))
                                {
@@ -150,14 +150,14 @@ namespace ICSharpCode.TextEditor
                                    // differ, so tags without a name never pair.
                                    if (current.ToUpper().Trim('<', '/') == next.ToUpper().Trim('<', '/'))
                                    {
-                                       afterOen = true;
+                                       afterOpen = true;
                                        continue;
                                    }
                                }
                            }
                            // A closing tag ends the pair; the newline still goes after it.
-                           if (afterOen && closeRegex.IsMatch(allTagCollection[i].Value))
-                               afterOen = false;
+                           if (afterOpen && closeRegex.IsMatch(allTagCollection[i].Value))
+                               afterOpen = false;
                            // addLength shifts each insert by the newlines already added to this
                            // row. If tags end at 5 and 10, the second newline goes at 11.
                            row = row.Insert(allTagCollection[i].Index + allTagCollection[i].Length + addLength, "\n");
@@ -172,8 +172,8 @@ namespace ICSharpCode.TextEditor
                    propertyLevel -= allCloseCollection.Count;
                    sb.Append(row).Append("\n");
                    // The next row starts at this newline, which is why the search above begins at
-                   // offsert + 1.
-                   offsert = nextPos;
+                   // offset + 1.
+                   offset = nextPos;
                } while (nextPos != text.Length);
            } while (hasNext);
            // Drops the newline appended after the last row.

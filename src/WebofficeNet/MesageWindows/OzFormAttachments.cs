@@ -19,7 +19,7 @@ namespace WebofficeNet.MesageWindows
             if (OnRenamed != null)
                 OnRenamed(this, new FileRenamedArgs(original, newName));
         }
-        string[] FamouseFileFormat = new[] { ".txt", ".css", ".php", ".jscript", ".js", ".java", ".cs" };
+        string[] EditableFileFormats = new[] { ".txt", ".css", ".php", ".jscript", ".js", ".java", ".cs" };
         public OzFormAttachments()
         {
             InitializeComponent();
@@ -140,7 +140,7 @@ namespace WebofficeNet.MesageWindows
                     string extension;
                     try { extension = Path.GetExtension(filename); }
                     catch { extension = ""; }
-                    if (FamouseFileFormat.Contains(extension))
+                    if (EditableFileFormats.Contains(extension))
                     {
                         if (Program.ceo.ServerVersion > ServerVersion.v3_1)
                         {
@@ -322,17 +322,17 @@ namespace WebofficeNet.MesageWindows
 
         private void fromChildEditor_Closed(object sender, EventArgs e)
         {
-            FromChildEditor fom = (FromChildEditor)sender;
-            if (fom.DialogResult == System.Windows.Forms.DialogResult.Yes)
+            FromChildEditor childEditor = (FromChildEditor)sender;
+            if (childEditor.DialogResult == System.Windows.Forms.DialogResult.Yes)
             {
-                string file = CreateTempFile(fom.CURRENTROWTEXT, fom.EditorText);
+                string file = CreateTempFile(childEditor.CURRENTROWTEXT, childEditor.EditorText);
                 AttachmentsInfo files;
 
-                if (Program.ceo.Transport.UploadFile(fom.SITEURL, fom.CURRENTNODEID, file, out files))
+                if (Program.ceo.Transport.UploadFile(childEditor.SITEURL, childEditor.CURRENTNODEID, file, out files))
                 {
                 }
                 else
-                    Program.ceo.FormDebug.AddErrorResponseAndMessage("Could not upload " + fom.CURRENTROWTEXT + ". The edited text is kept in:", file);
+                    Program.ceo.FormDebug.AddErrorResponseAndMessage("Could not upload " + childEditor.CURRENTROWTEXT + ". The edited text is kept in:", file);
             }
         }
 
@@ -363,7 +363,7 @@ namespace WebofficeNet.MesageWindows
             if (CurrentRowIndex != -1)
             {
                 CurrentRowText = (string)Dgv_AttachmentFiles.Rows[CurrentRowIndex].Cells[0].Value;
-                CurrentCanEditor = FamouseFileFormat.Contains(Path.GetExtension(CurrentRowText));
+                CurrentCanEditor = EditableFileFormats.Contains(Path.GetExtension(CurrentRowText));
             }
         }
 
@@ -387,10 +387,10 @@ namespace WebofficeNet.MesageWindows
 
         private void Tsb_Newfile_Click(object sender, EventArgs e)
         {
-            var ss = new FormNewFile();
-            if (ss.ShowDialog(this) == DialogResult.OK)
+            var newFileDialog = new FormNewFile();
+            if (newFileDialog.ShowDialog(this) == DialogResult.OK)
             {
-                this.newFilePath = Path.Combine(Path.GetTempPath(), ss.textBox1.Text);
+                this.newFilePath = Path.Combine(Path.GetTempPath(), newFileDialog.textBox1.Text);
                 using (var file = File.Create(this.newFilePath))
                 {
 
