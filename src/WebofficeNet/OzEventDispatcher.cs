@@ -20,7 +20,7 @@ namespace WebofficeNet
     {
         public void onCodelibHome()
         {
-            string TargetUrl = "http://www.vendor.example/index.php?owpn=251";
+            string TargetUrl = CodelibHome;
             string rndstr = Path.GetRandomFileName();
             // GetRandomFileName returns an 8.3-style name, so cutting at the dot leaves an
             // 8-character token, e.g. "k3j2x9qa.tmp" becomes "k3j2x9qa"; it only varies the URL
@@ -40,7 +40,7 @@ namespace WebofficeNet
         {
             Program.ceo.FormMain.SetStatusBar(siteURL);
             // Only the site URL is encoded with the form's encoding; the session id goes in raw.
-            string TargetUrl = "http://www.vendor.example/index.php?owpn=251&mode=addSite&browsermode=edit&session=" + Program.ceo.EditorID + "&sessionurl=" + UrlEncode(siteURL, OzFormMain.Encoding);
+            string TargetUrl = CodelibHome + "&mode=addSite&browsermode=edit&session=" + Program.ceo.EditorID + "&sessionurl=" + UrlEncode(siteURL, OzFormMain.Encoding);
             string result_data;
             // The reply is discarded, so a failed registration does not reach the user here.
             OzWebofficeTransport.PostMessage(TargetUrl, out result_data, "");
