@@ -67,9 +67,8 @@ namespace ICSharpCode.TextEditor
            do
            {
                hasNext = false;
-               // The newline appended after the last row is dropped before the next pass too.
                if (sb.Length != 0)
-                   text = sb.ToString(0, sb.Length - 1);
+                   text = sb.ToString();
                sb = new StringBuilder();
                int offset = 0;
                int nextPos ;
@@ -175,9 +174,10 @@ namespace ICSharpCode.TextEditor
                    // offset + 1.
                    offset = nextPos;
                } while (nextPos != text.Length);
+               // Drops the newline appended after the last row, so the next pass and the result
+               // both end with the last row.
+               sb.Remove(sb.Length - 1, 1);
            } while (hasNext);
-           // Drops the newline appended after the last row.
-           sb.Remove(sb.Length - 1, 1);
            return sb;
        }
 
