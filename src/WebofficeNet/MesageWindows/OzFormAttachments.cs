@@ -286,7 +286,7 @@ namespace WebofficeNet.MesageWindows
         {
             string folder = Path.GetTempPath();
             string fname = Path.Combine(folder, Path.GetFileName(fileName));
-            string root = Path.GetFullPath(string.IsNullOrEmpty(folder) ? "." : folder)
+            string root = Path.GetFullPath(folder)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             if (!Path.GetFullPath(fname).StartsWith(root, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Invalid file name.", "fileName");
